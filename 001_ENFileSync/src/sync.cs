@@ -45,7 +45,7 @@ namespace ENFileSync
     /// </summary>
     public static string fullPath(string name)
     {
-      return Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase)
+      return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)
         + Path.DirectorySeparatorChar + name;
     }
 

@@ -320,9 +320,9 @@ namespace EndNote
                 // make a copy, set it readable.
                 try
                 {
-                    // The new library is a copy of the template shipped in the "resources" folder.
+                    // The new library is a copy of the template shipped in the "Resources" folder.
                     // Any copy or attribute failure closes the form.
-                    System.IO.File.Copy(Utils.ExecPath + "resources\\Library.sdf", PrefStorage.LibraryLocation);
+                    System.IO.File.Copy(Utils.ExecPath + "Resources\\Library.sdf", PrefStorage.LibraryLocation);
                     System.IO.FileInfo info = new System.IO.FileInfo(PrefStorage.LibraryLocation);
                     // The copy can carry the template's read-only attribute, so that attribute is
                     // cleared to allow the database to be written.

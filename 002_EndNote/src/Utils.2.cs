@@ -11,7 +11,7 @@ namespace EndNote
 	/// <summary>
 	/// Utility classes and methods
 	/// </summary>
-	public class Utils
+	public partial class Utils
 	{
 		/// <summary>
 		/// Created on the first TruncateString call from a hidden control, then reused by every
@@ -52,7 +52,7 @@ namespace EndNote
 			{
 				// The result always ends in a separator, so a file name can be appended directly,
 				// as DBPath does.
-				return Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + Path.DirectorySeparatorChar;
+				return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + Path.DirectorySeparatorChar;
 			}
 		}
 		public static string DBPath

@@ -4,11 +4,8 @@ using System.Data.SqlServerCe;
 
 namespace EndNote
 {
-    public class Utils
+    public partial class Utils
     {
-        //hard code these paths.
-        public static readonly string ExecPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + @"\";
-        public static readonly string DBPath = ExecPath + @"Library.sdf";
         /// <summary>
         /// Sniffs a record's format from its first tag. Leading characters up to the first '&lt;'
         /// are skipped, and no '&lt;' at all gives RT_UNKNOWN_FORMAT.

@@ -1,0 +1,28 @@
+-- Schema of the library file; the build makes Resources/Library.sdf from it.
+CREATE TABLE Libraries (
+  DeviceId INTEGER PRIMARY KEY AUTOINCREMENT,
+  LibraryName TEXT,
+  DeskTopId TEXT,
+  Added TEXT NOT NULL DEFAULT 'N',
+  Modified TEXT NOT NULL DEFAULT 'N',
+  Deleted TEXT NOT NULL DEFAULT 'N',
+  reftype TEXT,
+  author TEXT,
+  year TEXT,
+  title TEXT,
+  pages TEXT,
+  secondary_title TEXT,
+  volume TEXT,
+  number TEXT,
+  secondary_author TEXT,
+  place_published TEXT,
+  publisher TEXT,
+  edition TEXT,
+  keywords TEXT,
+  pub_date TEXT,
+  abstract TEXT,
+  url TEXT,
+  notes TEXT,
+  isbn TEXT,
+  short_title TEXT
+);
