@@ -1,0 +1,122 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using EndNote;
+using ENFileSync;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace EndNote.Tests
+{
+    /// <summary>
+    /// Shared steps: a fresh library file, the sync tool's Main, and answering modal windows.
+    /// </summary>
+    public static class TestSupport
+    {
+        public static readonly string TempDir = Path.Combine(Path.GetTempPath(), "endnote-tests");
+
+        /// <summary>Points the preferences at a library file that does not exist yet.</summary>
+        public static string NewLibraryLocation()
+        {
+            Directory.CreateDirectory(TempDir);
+            string path = Path.Combine(TempDir, Guid.NewGuid().ToString("N") + ".sdf");
+            PrefStorage.LibraryLocation = path;
+            PrefStorage.LibraryName = "";
+            return path;
+        }
+
+        /// <summary>A new library file made from the template, as the programs make it.</summary>
+        public static string NewLibrary()
+        {
+            string path = NewLibraryLocation();
+            File.Copy(Utils.ExecPath + "Resources" + Path.DirectorySeparatorChar + "Library.sdf", path);
+            return path;
+        }
+
+        /// <summary>Runs the sync tool as its command line does; returns status.txt's lines.</summary>
+        public static string[] Sync(params string[] args)
+        {
+            typeof(sync).Assembly.EntryPoint.Invoke(null, new object[] { args });
+            return File.ReadAllText(sync.fullPath("status.txt")).Replace("\r", "").Split('\n');
+        }
+
+        public static void WriteSyncFile(string name, string data)
+        {
+            File.WriteAllText(sync.fullPath(name), data);
+        }
+
+        public static string ReadSyncFile(string name)
+        {
+            string path = sync.fullPath(name);
+            return File.Exists(path) ? File.ReadAllText(path) : null;
+        }
+
+        /// <summary>
+        /// Runs a step that opens a modal window, acting on the windows it opens in turn: each
+        /// handler gets the newest open form and returns once it has dealt with it.
+        /// </summary>
+        public static void WithDialogs(Action opens, params Action<Form>[] handlers)
+        {
+            int next = 0;
+            Timer timer = new Timer();
+            timer.Interval = 200;
+            Form handled = null;
+            timer.Tick += delegate
+            {
+                Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
+                if (top == null || top == handled || next >= handlers.Length)
+                    return;
+                handled = top;
+                timer.Enabled = false;
+                handlers[next++](top);
+                timer.Enabled = next < handlers.Length;
+            };
+            timer.Enabled = true;
+            try
+            {
+                opens();
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+            Assert.Equal(handlers.Length, next);
+        }
+
+        /// <summary>Answers an open message box with the given button.</summary>
+        public static Action<Form> Answer(DialogResult result, Action<string> seen = null)
+        {
+            return form =>
+            {
+                if (seen != null)
+                    seen(string.Join(" ", AllControls(form).Select(c => c.Text)));
+                form.DialogResult = result;
+            };
+        }
+
+        public static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)AllControls(parent).First(c => c.Name == name);
+        }
+
+        public static System.Collections.Generic.IEnumerable<Control> AllControls(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                yield return c;
+                foreach (Control d in AllControls(c))
+                    yield return d;
+            }
+        }
+
+        /// <summary>Calls a form's private event handler, as its menu item or button would.</summary>
+        public static void Click(object form, string handler)
+        {
+            form.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(form, new object[] { null, EventArgs.Empty });
+        }
+    }
+}
