@@ -6,19 +6,14 @@ using static EndNote.Tests.TestSupport;
 
 namespace EndNote.Tests
 {
+    [Collection("Library")]
     public class AppTests
     {
         [Fact]
         public void MainWindowListsTheLibrariesOfTheLibraryFile()
         {
             NewLibrary();
-            WriteSyncFile("adata.txt", "");
-            SQLDB db = new SQLDB();
-            Assert.True(db.Open());
-            db.LibraryName = "Thesis";
-            int id = 0;
-            Assert.True(db.AddRSXMLRecord("<records><record><ref-type>17</ref-type><titles><title>T</title></titles></record></records>", ref id));
-            db.Close();
+            AddReferences("Thesis", Triple(1, 0, 2001));
 
             using (OpenFile form = new OpenFile())
             {

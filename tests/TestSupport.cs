@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using EndNote;
+using Microsoft.Win32;
 using ENFileSync;
 using Xunit;
 
@@ -11,6 +12,32 @@ using Xunit;
 
 namespace EndNote.Tests
 {
+    /// <summary>Every test class is in this collection: the user's preferences come back at its end.</summary>
+    [CollectionDefinition("Library")]
+    public class LibraryCollection : ICollectionFixture<SavedPreferences>
+    {
+    }
+
+    public class SavedPreferences : IDisposable
+    {
+        private readonly RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\Minerex\EndNote\Prefs");
+        private readonly System.Collections.Generic.Dictionary<string, Tuple<object, RegistryValueKind>> saved;
+
+        public SavedPreferences()
+        {
+            saved = key.GetValueNames().ToDictionary(n => n, n => Tuple.Create(key.GetValue(n), key.GetValueKind(n)));
+        }
+
+        public void Dispose()
+        {
+            foreach (string name in key.GetValueNames())
+                key.DeleteValue(name);
+            foreach (var value in saved)
+                key.SetValue(value.Key, value.Value.Item1, value.Value.Item2);
+            key.Flush();
+        }
+    }
+
     /// <summary>
     /// Shared steps: a fresh library file, the sync tool's Main, and answering modal windows.
     /// </summary>
@@ -34,6 +61,26 @@ namespace EndNote.Tests
             string path = NewLibraryLocation();
             File.Copy(Utils.ExecPath + "Resources" + Path.DirectorySeparatorChar + "Library.sdf", path);
             return path;
+        }
+
+        public const string Record = "<records><record><rec-number>{0}</rec-number><ref-type name=\"Journal Article\">17</ref-type>" +
+            "<contributors><authors><author>{2}</author><author>Second Author</author></authors></contributors>" +
+            "<titles><title><style font=\"Tacoma\">Title {0}</style></title></titles><dates><year>{1}</year></dates></record></records>";
+
+        /// <summary>A desktop id, device id and record, as the sync files hold them.</summary>
+        public static string Triple(int desktopId, int deviceId, int year, string author = "Sample, A.")
+        {
+            return desktopId + "\0" + deviceId + "\0" + string.Format(Record, desktopId, year, author) + "\0";
+        }
+
+        /// <summary>Adds references to a library as the desktop does, through the sync tool.</summary>
+        public static void AddReferences(string library, params string[] triples)
+        {
+            WriteSyncFile("adata.txt", string.Concat(triples));
+            WriteSyncFile("mdata.txt", "");
+            WriteSyncFile("ddata.txt", "");
+            Assert.Equal("0", Sync("phase3", library)[0]);
+            Assert.Equal("0", Sync("phase4", library)[0]);
         }
 
         /// <summary>Runs the sync tool as its command line does; returns status.txt's lines.</summary>
