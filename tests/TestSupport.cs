@@ -45,9 +45,14 @@ namespace EndNote.Tests
     {
         public static readonly string TempDir = Path.Combine(Path.GetTempPath(), "endnote-tests");
 
-        /// <summary>Points the preferences at a library file that does not exist yet.</summary>
+        /// <summary>
+        /// Points the preferences at a library file that does not exist yet, with no sync files
+        /// left from before.
+        /// </summary>
         public static string NewLibraryLocation()
         {
+            foreach (string name in new[] { "adata.txt", "mdata.txt", "ddata.txt", "param.txt" })
+                File.Delete(sync.fullPath(name));
             Directory.CreateDirectory(TempDir);
             string path = Path.Combine(TempDir, Guid.NewGuid().ToString("N") + ".sdf");
             PrefStorage.LibraryLocation = path;
@@ -63,22 +68,20 @@ namespace EndNote.Tests
             return path;
         }
 
-        public const string Record = "<records><record><rec-number>{0}</rec-number><ref-type name=\"Journal Article\">17</ref-type>" +
+        public const string RecordXml = "<records><record><rec-number>{0}</rec-number><ref-type name=\"Journal Article\">17</ref-type>" +
             "<contributors><authors><author>{2}</author><author>Second Author</author></authors></contributors>" +
             "<titles><title><style font=\"Tacoma\">Title {0}</style></title></titles><dates><year>{1}</year></dates></record></records>";
 
         /// <summary>A desktop id, device id and record, as the sync files hold them.</summary>
         public static string Triple(int desktopId, int deviceId, int year, string author = "Sample, A.")
         {
-            return desktopId + "\0" + deviceId + "\0" + string.Format(Record, desktopId, year, author) + "\0";
+            return desktopId + "\0" + deviceId + "\0" + string.Format(RecordXml, desktopId, year, author) + "\0";
         }
 
         /// <summary>Adds references to a library as the desktop does, through the sync tool.</summary>
         public static void AddReferences(string library, params string[] triples)
         {
             WriteSyncFile("adata.txt", string.Concat(triples));
-            WriteSyncFile("mdata.txt", "");
-            WriteSyncFile("ddata.txt", "");
             Assert.Equal("0", Sync("phase3", library)[0]);
             Assert.Equal("0", Sync("phase4", library)[0]);
         }

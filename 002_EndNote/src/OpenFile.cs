@@ -596,10 +596,35 @@ namespace EndNote
             lvLibraries.Columns[0].Width = (lvLibraries.Width - 2);
         }
 
+        /// <summary>
+        /// On Yes, every reference of the selected library is marked deleted and removed, and the
+        /// list is built again without it.
+        /// </summary>
         private void mnuDeleteLib_Click(object sender, EventArgs e)
         {
-            MessageBox.Show("Library cannot be recovered once deleted.", "Delete Library?",
-                MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+            if (lvLibraries.SelectedIndices.Count == 1 &&
+                MessageBox.Show("Library cannot be recovered once deleted.", "Delete Library?",
+                MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
+            {
+                SQLDB sqlDB = new SQLDB();
+                if (sqlDB.Open())
+                {
+                    sqlDB.LibraryName = lvLibraries.Items[lvLibraries.SelectedIndices[0]].Text;
+                    System.Data.DataTable references = null;
+                    if (sqlDB.GetAllRecListDataTable(ref references))
+                    {
+                        foreach (System.Data.DataRow row in references.Rows)
+                        {
+                            sqlDB.MarkForDeletion(Convert.ToInt32(row["DeviceId"]));
+                        }
+                        sqlDB.DeleteMarkedRecords();
+                    }
+                    sqlDB.Close();
+                }
+                PrefStorage.LibraryName = "";
+                BuildList();
+            }
+            UpdateMenus();
         }
 
         private void mnuCx_Popup(object sender, EventArgs e)

@@ -516,9 +516,6 @@ namespace EndNote
 				if (m_listViewData!=null)
 					m_listViewData.Dispose();
 				String searchStr = fldFind.Text.ToLower();
-				// Single quotes are doubled, which is the escaping used inside a quoted SQL string
-				// literal.
-				searchStr = searchStr.Replace("'", "''");
 				if (PrefStorage.FastSearch)
 					m_sqlDB.GetFastSearchRecListDataTable(searchStr, ref m_listViewData);
 				else
