@@ -106,7 +106,7 @@ namespace EndNote.Tests
 
         /// <summary>
         /// Runs a step that opens a modal window, acting on the windows it opens in turn: each
-        /// handler gets the newest open form and returns once it has dealt with it.
+        /// handler gets the newest open form; a window that the handler opens goes to the next one.
         /// </summary>
         public static void WithDialogs(Action opens, params Action<Form>[] handlers)
         {
@@ -120,9 +120,10 @@ namespace EndNote.Tests
                 if (top == null || top == handled || next >= handlers.Length)
                     return;
                 handled = top;
-                timer.Enabled = false;
-                handlers[next++](top);
+                Action<Form> handler = handlers[next++];
                 timer.Enabled = next < handlers.Length;
+                // Run after the tick, so that the timer ticks on inside a window the handler opens.
+                top.BeginInvoke(handler, top);
             };
             timer.Enabled = true;
             try
@@ -136,13 +137,25 @@ namespace EndNote.Tests
             Assert.Equal(handlers.Length, next);
         }
 
-        /// <summary>Answers an open message box with the given button.</summary>
+        /// <summary>Lets the window's timers and messages run until the condition holds.</summary>
+        public static bool WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(30);
+            }
+            return condition();
+        }
+
+        /// <summary>Answers an open message box with the given button; seen gets its text.</summary>
         public static Action<Form> Answer(DialogResult result, Action<string> seen = null)
         {
             return form =>
             {
                 if (seen != null)
-                    seen(string.Join(" ", AllControls(form).Select(c => c.Text)));
+                    seen(string.Join(" ", form.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(form))));
                 form.DialogResult = result;
             };
         }

@@ -392,10 +392,14 @@ namespace EndNote
         /// </summary>
         void UpdateMenus()
         {
-            mnuMenu.MenuItems.Remove(mnuGen1Rec);
-            mnuMenu.MenuItems.Remove(mnuGen3Recs);
-            mnuMenu.MenuItems.Remove(mnuGen100Recs);
-            mnuMenu.MenuItems.Remove(mnuGenSep);
+            // Mono throws on removing an item that is no longer there, so they go only once.
+            if (mnuMenu.MenuItems.Contains(mnuGenSep))
+            {
+                mnuMenu.MenuItems.Remove(mnuGen1Rec);
+                mnuMenu.MenuItems.Remove(mnuGen3Recs);
+                mnuMenu.MenuItems.Remove(mnuGen100Recs);
+                mnuMenu.MenuItems.Remove(mnuGenSep);
+            }
             if (lvLibraries.SelectedIndices.Count > 0)
             {
                 mnuOpenLib.Enabled = true;
