@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using EndNote;
 using Microsoft.Win32;
@@ -111,20 +112,43 @@ namespace EndNote.Tests
         public static void WithDialogs(Action opens, params Action<Form>[] handlers)
         {
             int next = 0;
-            Timer timer = new Timer();
+            Exception failure = null;
+            Form[] before = Application.OpenForms.Cast<Form>().ToArray();
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+            Action<Exception> fail = e =>
+            {
+                failure = failure ?? e;
+                timer.Enabled = false;
+                foreach (Form form in Application.OpenForms.Cast<Form>().Except(before).Reverse().ToArray())
+                    form.Dispose();
+            };
             timer.Interval = 200;
             Form handled = null;
             timer.Tick += delegate
             {
-                Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
+                Form top = Application.OpenForms.Cast<Form>().Except(before).LastOrDefault(f => f.Visible);
                 if (top == null || top == handled || next >= handlers.Length)
                     return;
                 handled = top;
                 Action<Form> handler = handlers[next++];
                 timer.Enabled = next < handlers.Length;
                 // Run after the tick, so that the timer ticks on inside a window the handler opens.
-                top.BeginInvoke(handler, top);
+                // A failed handler closes the windows this step opened, and the step fails with it.
+                top.BeginInvoke(new Action(() =>
+                {
+                    try
+                    {
+                        handler(top);
+                    }
+                    catch (Exception e)
+                    {
+                        fail(e);
+                    }
+                }));
             };
+            // An error in the program's own event handlers fails the step in the same way.
+            ThreadExceptionEventHandler thrown = (sender, e) => fail(e.Exception);
+            Application.ThreadException += thrown;
             timer.Enabled = true;
             try
             {
@@ -133,7 +157,10 @@ namespace EndNote.Tests
             finally
             {
                 timer.Dispose();
+                Application.ThreadException -= thrown;
             }
+            if (failure != null)
+                throw new Exception(failure.ToString(), failure);
             Assert.Equal(handlers.Length, next);
         }
 

@@ -28,13 +28,14 @@ namespace EndNote {
 
 		/// <summary>
 		/// Text is redirected to txtField, so the designer's this.Text = "EndNote" fills the text
-		/// box, not the caption. The constructor's data then replaces it.
+		/// box, not the caption. The constructor's data then replaces it. Mono's Form constructor
+		/// reads Text before txtField exists.
 		/// </summary>
 		public override string Text
 		{
 			get
 			{
-				return txtField.Text;
+				return txtField == null ? "" : txtField.Text;
 			}
 			set
 			{

@@ -540,7 +540,7 @@ namespace EndNote
 			if (m_listViewData==null)
 				vscSummary.Maximum=vscSummary.Minimum;
 			else
-				vscSummary.Maximum=m_listViewData.Rows.Count - 1;
+				vscSummary.Maximum=Math.Max(m_listViewData.Rows.Count - 1, 0);	// An empty list keeps the range at 0
 			m_selectionMode=SelectMode.SelectCurrentRec;
 			PopulateListView();
 			Cursor.Current = Cursors.Default;
@@ -809,7 +809,7 @@ namespace EndNote
 				m_listViewData.Rows[m_listViewData.Rows.IndexOf(row)].Delete();
 				m_listViewData.AcceptChanges();
 				m_selectedDataTableIndex = -1;
-				vscSummary.Maximum = m_listViewData.Rows.Count - 1;
+				vscSummary.Maximum = Math.Max(m_listViewData.Rows.Count - 1, 0);
 				m_selectionMode=SelectMode.SelectCurrentRec;
 				PopulateListView();
 			}
