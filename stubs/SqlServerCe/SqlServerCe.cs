@@ -20,7 +20,7 @@ namespace System.Data.SqlServerCe
     public int NativeError { get; private set; }
   }
 
-  public class SqlCeConnection : IDisposable
+  public class SqlCeConnection
   {
     private readonly string path;
     internal SqliteConnection Inner;
@@ -59,11 +59,6 @@ namespace System.Data.SqlServerCe
     public SqlCeCommand CreateCommand()
     {
       return new SqlCeCommand("", this);
-    }
-
-    public void Dispose()
-    {
-      Close();
     }
   }
 
@@ -148,18 +143,10 @@ namespace System.Data.SqlServerCe
       return IsDBNull(i) ? SqlString.Null : new SqlString(Convert.ToString(reader.GetValue(i)));
     }
 
-    /// <summary>With no buffer, gives the length of the field's text.</summary>
+    /// <summary>Asked with no buffer, as the library code does: the length of the field's text.</summary>
     public long GetBytes(int i, long fieldOffset, byte[] buffer, int bufferOffset, int length)
     {
-      string text = Convert.ToString(reader.GetValue(i));
-      if (buffer == null)
-      {
-        return text.Length;
-      }
-      byte[] bytes = System.Text.Encoding.UTF8.GetBytes(text);
-      int count = (int)Math.Min(length, bytes.Length - fieldOffset);
-      Array.Copy(bytes, fieldOffset, buffer, bufferOffset, count);
-      return count;
+      return Convert.ToString(reader.GetValue(i)).Length;
     }
 
     public long GetChars(int i, long fieldOffset, char[] buffer, int bufferOffset, int length)

@@ -7,25 +7,10 @@ namespace Microsoft.WindowsCE.Forms
 {
   public class InputPanel
   {
-    private bool enabled;
-
+    /// <summary>Never raised: the panel is never shown.</summary>
     public event EventHandler EnabledChanged;
 
-    public bool Enabled
-    {
-      get { return enabled; }
-      set
-      {
-        if (enabled != value)
-        {
-          enabled = value;
-          if (EnabledChanged != null)
-          {
-            EnabledChanged(this, EventArgs.Empty);
-          }
-        }
-      }
-    }
+    public bool Enabled { get; set; }
 
     public Rectangle Bounds
     {
