@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using EndNote;
 using Xunit;
@@ -52,6 +53,15 @@ namespace EndNote.Tests
         static ExpandingTextField Field(Form record, int id)
         {
             return AllControls(record).OfType<ExpandingTextField>().First(f => f.FieldId == id);
+        }
+
+        /// <summary>Opens the record view's Menu, as a tap on it does; its items by caption.</summary>
+        static Dictionary<string, MenuItem> OpenMenu(Form record)
+        {
+            MenuItem menu = record.Menu.MenuItems.Cast<MenuItem>().First(m => m.Text == "Menu");
+            typeof(MenuItem).GetMethod("OnPopup", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(menu, new object[] { EventArgs.Empty });
+            return menu.MenuItems.Cast<MenuItem>().Where(m => m.Text != "-").ToDictionary(m => m.Text);
         }
 
         static Dictionary<int, string> Stored(int deviceId)
@@ -293,14 +303,19 @@ namespace EndNote.Tests
                 {
                     TextBox title = Field(record, 4).GetActiveTextBox();
                     TextBox pages = Field(record, 5).GetActiveTextBox();
+                    Clipboard.Clear();
                     title.Focus();
                     Assert.True(WaitFor(() => title.Focused));
-                    Click(record, "menuSelectAll_Click");
-                    Click(record, "menuCopy_Click");
+                    var menu = OpenMenu(record);
+                    Assert.False(menu["Paste"].Enabled);
+                    menu["Select All"].PerformClick();
+                    menu["Copy"].PerformClick();
                     pages.Focus();
                     Assert.True(WaitFor(() => pages.Focused));
-                    Click(record, "menuClear_Click");
-                    Click(record, "menuPaste_Click");
+                    menu = OpenMenu(record);
+                    Assert.True(menu["Paste"].Enabled);
+                    menu["Clear"].PerformClick();
+                    menu["Paste"].PerformClick();
                     Assert.Equal("Title 1", pages.Text);
                     Click(record, "doCancel");
                 });

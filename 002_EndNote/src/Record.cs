@@ -221,7 +221,7 @@ namespace EndNote
 			IDataObject data = Clipboard.GetDataObject();
 			string clipString = "";
 
-			if (data.GetDataPresent(DataFormats.Text, true))
+			if (data != null && data.GetDataPresent(DataFormats.Text, true))
 			{
 				clipString = (string) data.GetData(DataFormats.Text, true);
 			}
