@@ -341,5 +341,58 @@ namespace EndNote.Tests
             Assert.Equal("0", Sync("phase2", "Lib", "sync")[0]);
             Assert.Equal("11\0" + "1\0" + "12\0" + "2\0", ReadSyncFile("hhddata.txt"));
         }
+
+        /// <summary>
+        /// A test can't tap through EndNote.exe without a screen tool, so this small program runs
+        /// EndNote's Main in a process of its own and takes the taps' paths: Open on the first
+        /// library, then the reference list's Menu > Exit.
+        /// </summary>
+        const string ExitDriver = @"
+using System; using System.Linq; using System.Reflection; using System.Windows.Forms; using EndNote;
+static class Driver
+{
+    [MTAThread]
+    static void Main()
+    {
+        bool opened = false;
+        Timer timer = new Timer { Interval = 300, Enabled = true };
+        timer.Tick += delegate
+        {
+            Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
+            RecList list = top as RecList;
+            string handler = top is OpenFile && !opened ? ""lvLibraries_ItemActivate"" : list != null && list.lvSummary.Enabled ? ""doExit"" : null;
+            if (handler == null)
+                return;
+            opened = true;
+            ((ListView)top.Controls.Find(""lvLibraries"", true).FirstOrDefault() ?? list.lvSummary).Items[0].Selected = true;
+            // After the tick, so that the timer ticks on in the window that Open shows.
+            top.BeginInvoke(new Action(() => top.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(top, new object[] { null, EventArgs.Empty })));
+        };
+        typeof(OpenFile).Assembly.EntryPoint.Invoke(null, null);
+    }
+}";
+
+        [Fact]
+        public void ExitInTheListEndsTheProgram()
+        {
+            Library(Triple(1, 0, 2001));
+            PrefStorage.ShowSplash = false;
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Minerex\EndNote\Prefs"))
+                key.Flush();
+            string driver = Utils.ExecPath + "ExitDriver.exe";
+            var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(new System.CodeDom.Compiler.CompilerParameters(
+                new[] { "System.dll", "System.Core.dll", "System.Windows.Forms.dll", Utils.ExecPath + "EndNote.exe" }, driver) { GenerateExecutable = true }, ExitDriver);
+            Assert.Empty(compiled.Errors);
+
+            using (System.Diagnostics.Process program = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", driver) { UseShellExecute = false }))
+            {
+                bool ended = program.WaitForExit(20000);
+                if (!ended)
+                    program.Kill();
+                Assert.True(ended);
+                Assert.Equal(0, program.ExitCode);
+            }
+        }
     }
 }

@@ -751,6 +751,7 @@ namespace EndNote
 		private void doExit(object sender, System.EventArgs e)
 		{
 			Application.Exit();
+			Environment.Exit(0);
 		}
 
 		private void vscSummary_ValueChanged(object sender, System.EventArgs e)
