@@ -359,12 +359,17 @@ static class Driver
         timer.Tick += delegate
         {
             Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
-            RecList list = top as RecList;
-            string handler = top is OpenFile && !opened ? ""lvLibraries_ItemActivate"" : list != null && list.lvSummary.Enabled ? ""doExit"" : null;
+            string handler = null;
+            if (top is OpenFile && !opened)
+            {
+                opened = true;
+                ((ListView)top.Controls.Find(""lvLibraries"", true)[0]).Items[0].Selected = true;
+                handler = ""lvLibraries_ItemActivate"";
+            }
+            else if (top is RecList && ((RecList)top).lvSummary.Enabled)
+                handler = ""doExit"";
             if (handler == null)
                 return;
-            opened = true;
-            ((ListView)top.Controls.Find(""lvLibraries"", true).FirstOrDefault() ?? list.lvSummary).Items[0].Selected = true;
             // After the tick, so that the timer ticks on in the window that Open shows.
             top.BeginInvoke(new Action(() => top.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(top, new object[] { null, EventArgs.Empty })));
