@@ -187,13 +187,19 @@ namespace EndNote.Tests
                 InRecord(list, "doEditItem", record =>
                 {
                     Field(record, 4).Text = "A New Title";
+                    // Show Empty Fields reloads the record, so it asks first, as leaving does.
+                    Click(record, "menuShowEmpty_Click");
+                    Assert.Equal("A New Title", Field(record, 4).Text);
+                    Click(record, "menuShowEmpty_Click");
+                    Field(record, 3).Text = "1999";
                     record.Close();
-                }, Answer(DialogResult.Yes));
+                }, Answer(DialogResult.Yes), Answer(DialogResult.Yes));
                 row = Rows(list)[0];
             });
 
-            Assert.Equal("A New Title", row[2]);
+            Assert.Equal(new[] { "1999", "A New Title" }, new[] { row[1], row[2] });
             Assert.Equal("A New Title", Stored(1)[4]);
+            Assert.Equal("1999", Stored(1)[3]);
         }
 
         [Fact]
@@ -331,15 +337,22 @@ namespace EndNote.Tests
             {
                 list.SortListView(0);
                 list.lvSummary.Items[0].Selected = true;
+                // The selected row scrolled out of view is still the one deleted.
+                VScrollBar bar = Find<VScrollBar>(list, "vscSummary");
+                bar.Value = 1;
                 Click(list, "doDeleteReference");
+                bar.Value = 0;
                 Assert.Equal(new[] { "Baker", "Cole" }, Rows(list).Select(r => r[0]));
                 list.lvSummary.Items[0].Selected = true;
                 InRecord(list, "doEditItem", record => Click(record, "doDeleteReference"));
                 Assert.Equal(new[] { "Cole" }, Rows(list).Select(r => r[0]));
+                list.lvSummary.Items[0].Selected = true;
+                Click(list, "doDeleteReference");
+                Assert.Empty(Rows(list));
             });
 
             Assert.Equal("0", Sync("phase2", "Lib", "sync")[0]);
-            Assert.Equal("11\0" + "1\0" + "12\0" + "2\0", ReadSyncFile("hhddata.txt"));
+            Assert.Equal("11\0" + "1\0" + "12\0" + "2\0" + "13\0" + "3\0", ReadSyncFile("hhddata.txt"));
         }
 
         /// <summary>

@@ -713,7 +713,9 @@ namespace EndNote
 				// Mark it as deleted in the database...
 				m_sqlDB.SetRecDeleted(deviceId);
  				// Now remove DataTable row so we can refresh without going back to phone...
-				lvSummary.Items.RemoveAt(lvSummary.SelectedIndices[0]);
+				// A selection scrolled out of view has no item to remove.
+				if (lvSummary.SelectedIndices.Count > 0)
+					lvSummary.Items.RemoveAt(lvSummary.SelectedIndices[0]);
 				DeleteDataTableRecord(deviceId);
 			}
 		}

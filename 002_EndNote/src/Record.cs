@@ -811,6 +811,11 @@ namespace EndNote
 				MessageBox.Show("Unable to hide fields for a new record.  Save the record and try again.");
 				return;
 			}
+			// The record is read again below, so pending changes are saved or dismissed first.
+			if (DialogResult.Cancel == WriteRecord(m_curRecIdx, true))
+			{
+				return;
+			}
 			miShowEmpty.Checked = !miShowEmpty.Checked;
 			Utils.ShowEmptyFields = miShowEmpty.Checked;
 			ReadRecord(m_curRecIdx);
