@@ -36,7 +36,9 @@ namespace EndNote.Tests
         public void Phase3AddsTheRecordsAndMapsEachDesktopIdToItsNewDeviceId()
         {
             NewLibrary();
-            WriteSyncFile("adata.txt", Triple(11, 0, 2001) + Triple(12, 0, 2002));
+            // The second record holds an empty element ahead of its title.
+            WriteSyncFile("adata.txt", Triple(11, 0, 2001, "Lee &lt;Li&gt; &amp; Co") +
+                "12\0" + "0\0" + "<records><record><rec-number>12</rec-number><notes/><titles><title>Title 12</title></titles></record></records>\0");
 
             Assert.Equal("0", Sync("phase3", "Lib")[0]);
 
@@ -44,9 +46,10 @@ namespace EndNote.Tests
             Assert.Equal("0", Sync("phase2", "Lib", "sync")[0]);
             string[] added = ReadSyncFile("hhadata.txt").Split('\0');
             Assert.Equal(new[] { "11", "1" }, new[] { added[0], added[1] });
-            Assert.Contains("<author>Sample, A.</author><author>Second Author</author>", added[2]);
+            Assert.Contains("<author>Lee &lt;Li&gt; &amp; Co</author><author>Second Author</author>", added[2]);
             Assert.Contains("<title>Title 11</title>", added[2]);
             Assert.Contains("<year>2001</year>", added[2]);
+            Assert.Contains("<title>Title 12</title>", added[5]);
             Assert.Null(ReadSyncFile("hhmdata.txt"));
         }
 
@@ -178,6 +181,33 @@ namespace EndNote.Tests
             string[] status = Sync("phase3", "Lib");
 
             Assert.Equal(new[] { "1", "Conversion failed: 1" }, new[] { status[0], status[1] });
+
+            // An export that can't be written, here past a file size limit as on a full store.
+            WriteSyncFile("mdata.txt", "");
+            WriteSyncFile("adata.txt", Triple(8, 0, 2001, new string('A', 4000)));
+            Assert.Equal("0", Sync("phase3", "Lib")[0]);
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Minerex\EndNote\Prefs"))
+                key.Flush();
+            using (Process tool = Process.Start(new ProcessStartInfo("bash", "-c \"trap '' XFSZ; ulimit -f 2; exec mono ENFileSync.exe phase2 Lib sync\"")
+            {
+                WorkingDirectory = Utils.ExecPath,
+                UseShellExecute = false
+            }))
+                tool.WaitForExit();
+            status = File.ReadAllText(sync.fullPath("status.txt")).Replace("\r", "").Split('\n');
+            Assert.Equal(new[] { "1", "Failed to write file: hhadata.txt" }, new[] { status[0], status[1] });
+        }
+
+        [Fact]
+        public void AnEmptyElementIsWrittenUnderItsOwnNameAndATrailingTagStartIsUnknown()
+        {
+            myXMLWriter writer = new myXMLWriter();
+            writer.StartElement("records");
+            writer.StartElement("record");
+            writer.EndAllElements();
+
+            Assert.EndsWith("<records><record></record></records>", writer.GetOutput());
+            Assert.Equal(Enumerations.FileFormat.RT_UNKNOWN_FORMAT, Utils.GetRecFormatFromData("text <".ToCharArray()));
         }
 
         [Fact]

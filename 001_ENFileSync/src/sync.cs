@@ -145,10 +145,12 @@ namespace ENFileSync
 
       try
       {
-        StreamWriter sw = new StreamWriter(fname);
-        sw.Write(data);
-        sw.Flush();
-        sw.Close();
+        // The writer is closed even when a write fails, so the file can be written again.
+        using (StreamWriter sw = new StreamWriter(fname))
+        {
+          sw.Write(data);
+          sw.Flush();
+        }
       }
       catch
       {
@@ -288,7 +290,7 @@ namespace ENFileSync
           // No file is written when nothing changed, so its absence means no modified records.
           if (ret.Length > 0)
           {
-            writeFile("hhmdata.txt", ret);
+            rc = writeFile("hhmdata.txt", ret);
           }
         }
       }
@@ -345,7 +347,7 @@ namespace ENFileSync
         {
           if (ret.Length > 0)
           {
-            writeFile("hhadata.txt", ret);
+            rc = writeFile("hhadata.txt", ret);
           }
         }
       }
@@ -382,7 +384,7 @@ namespace ENFileSync
         {
           if (ret.Length > 0)
           {
-            writeFile("hhddata.txt", ret);
+            rc = writeFile("hhddata.txt", ret);
           }
         }
       }

@@ -371,8 +371,10 @@ namespace EndNote
                     // If the reader is at the start of an element... 
                     if (tr.NodeType == XmlNodeType.Element)
                     {
-                        // Push element onto path stack
-                        path.Add(tr.Name);
+                        // Push element onto path stack; an empty element such as <notes/> has no
+                        // end element to pop it, so it is not pushed.
+                        if (!tr.IsEmptyElement)
+                            path.Add(tr.Name);
                     }
                     else if (tr.NodeType == XmlNodeType.Text)
                     {
@@ -407,11 +409,11 @@ namespace EndNote
                             {
                                 record[fieldID] = tagData;
                             }
-
-                            // The pending text is cleared only after it has been stored in a
-                            // mapped field.
-                            tagData = "";
                         }
+
+                        // The pending text is cleared at every end element, so a mapped element
+                        // with no text never takes the text of an unmapped one before it.
+                        tagData = "";
 
                         // Pop element off path stack
                         path.Remove(tr.Name);

@@ -30,10 +30,11 @@ namespace EndNote
 
 		/// <summary>
 		/// Parallel with charList: entityList[n] is the entity name for charList[n], so both arrays
-		/// must keep the same length and order.
+		/// must keep the same length and order. The ampersand comes first, so Encode escapes it before
+		/// it writes the other entities, and Decode, which runs the lists backwards, restores it last.
 		/// </summary>
-		private static string[] entityList = new string[] {"lt", "gt", "amp", "quot", "apos"};
-		private static string[] charList = new string[] {"<", ">", "&", "\"", "'"};
+		private static string[] entityList = new string[] {"amp", "lt", "gt", "quot", "apos"};
+		private static string[] charList = new string[] {"&", "<", ">", "\"", "'"};
 	
 		/// <summary>
 		/// Does nothing; callers get no sound.
@@ -123,7 +124,7 @@ namespace EndNote
 		public static string Decode(string input)
 		{
 			string output = input.Replace("&#xD;","\r\n");
-			for (int n=0; n<entityList.Length; n++)
+			for (int n=entityList.Length-1; n>=0; n--)
 				output = output.Replace("&"+entityList[n]+";",charList[n]);
 			return output;
 		}

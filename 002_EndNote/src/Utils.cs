@@ -63,7 +63,7 @@ namespace EndNote
                     }
                 }
             }
-            else
+            else if (pos < data.Length)
             {
                 // The character right after '<' selects the format. Only uppercase 'E' and 'H'
                 // match, and unlisted characters leave frmt at 0.
@@ -129,9 +129,9 @@ namespace EndNote
             {
                 return "";
             }
-            // Passing a null buffer asks only for the field's length, which sizes the array for
-            // the GetChars read that follows.
-            data = new char[(int)reader.GetBytes(col, 0, null, 0, 0)];    // the first call is to get the amount of data in the field
+            // Passing a null buffer asks only for the field's length in characters, which sizes the
+            // array for the GetChars read that follows.
+            data = new char[(int)reader.GetChars(col, 0, null, 0, 0)];    // the first call is to get the amount of data in the field
             reader.GetChars(col, 0, data, 0, data.Length);
             return new string(data);
         }

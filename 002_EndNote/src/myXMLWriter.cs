@@ -70,7 +70,7 @@ namespace EndNote
         /// <param name="value"></param>
         public void Attribute(string name, string value)
         {
-            attrs += " " + name + "=\"" + value + "\"";
+            attrs += " " + name + "=\"" + Utils.Encode(value) + "\"";
         }
 
         /// <summary>
@@ -101,13 +101,13 @@ namespace EndNote
         /// </summary>
         public void EndElement()
         {
+            // A tag still pending is written before it is closed, so an empty element comes out as
+            // <a></a>.
+            FinishTag();
             string stackTop = (string)stack[0];
             // Remove drops the first matching entry, which is index 0, because the top of the
             // stack is the first element.
             stack.Remove(stackTop);
-            // A tag still pending is written before it is closed, so an empty element comes out as
-            // <a></a>.
-            FinishTag();
             output += "</" + stackTop + ">";
         }
 

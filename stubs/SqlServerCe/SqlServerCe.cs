@@ -143,15 +143,14 @@ namespace System.Data.SqlServerCe
       return IsDBNull(i) ? SqlString.Null : new SqlString(Convert.ToString(reader.GetValue(i)));
     }
 
-    /// <summary>Asked with no buffer, as the library code does: the length of the field's text.</summary>
-    public long GetBytes(int i, long fieldOffset, byte[] buffer, int bufferOffset, int length)
-    {
-      return Convert.ToString(reader.GetValue(i)).Length;
-    }
-
+    /// <summary>Asked with no buffer, as the library code does first: the length of the field's text.</summary>
     public long GetChars(int i, long fieldOffset, char[] buffer, int bufferOffset, int length)
     {
       string text = Convert.ToString(reader.GetValue(i));
+      if (buffer == null)
+      {
+        return text.Length;
+      }
       int count = (int)Math.Min(length, text.Length - fieldOffset);
       text.CopyTo((int)fieldOffset, buffer, bufferOffset, count);
       return count;
