@@ -324,7 +324,7 @@ namespace EndNote
 			// Returns -1 for a number with no table entry.
 			try
 			{
-				return (int)refXlatServicesToEN[enRef];
+				return (int)refXlatENToServices[enRef];
 			}
 			catch
 			{
@@ -342,7 +342,7 @@ namespace EndNote
 			// Returns -1 for a number with no table entry.
 			try
 			{
-				return (int)refXlatENToServices[serRef];
+				return (int)refXlatServicesToEN[serRef];
 			}
 			catch
 			{
