@@ -364,7 +364,7 @@ namespace EndNote.Tests
 using System; using System.Linq; using System.Reflection; using System.Windows.Forms; using EndNote;
 static class Driver
 {
-    [MTAThread]
+    [STAThread]
     static void Main()
     {
         bool opened = false;

@@ -128,7 +128,7 @@ namespace EndNote
                 }
                 catch
                 {
-                    retval = 1;
+                    retval = 0;
                 }
                 if (retval == 0) return false;
                 return true;
@@ -529,6 +529,10 @@ namespace EndNote
             // mnuCancel switches this to Cancel.
             DialogResult = DialogResult.OK;
             bAdvanced = advanced;
+            if (bAdvanced)
+            {
+                Preferences.SelectedTab = Advanced;
+            }
         }
         
         /// <summary>

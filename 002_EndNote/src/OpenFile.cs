@@ -287,6 +287,7 @@ namespace EndNote
                 {
                     Form newFile = new Prefs(true);
                     newFile.ShowDialog();
+                    newFile.Dispose();
                     if (savePath == PrefStorage.LibraryLocation)
                     {
                         // the user didn't change it.
@@ -427,6 +428,7 @@ namespace EndNote
         {
             Prefs newPrefs = new Prefs(false);
             DialogResult res = newPrefs.ShowDialog();
+            newPrefs.Dispose();
             // The library checks run again only when the dialog returns OK, so a cancelled dialog
             // leaves the list as it was.
             if (res == DialogResult.OK)
@@ -503,7 +505,7 @@ namespace EndNote
                 if (sqlDB.GetSingleFieldByName(551, "Deleted", ref resA))
                     MessageBox.Show(resA);
 
-                if (!sqlDB.GetSingleFieldByName(551, "author", ref resA))
+                if (sqlDB.GetSingleFieldByName(551, "author", ref resA))
                     MessageBox.Show(resA);
 
                 Dictionary<int, string> moreVals = new Dictionary<int, string>();

@@ -5,7 +5,7 @@ namespace EndNote
 {
     static class Program
     {
-        [MTAThread]
+        [STAThread]
         static void Main()
         {
 			// The message loop runs until the OpenFile form closes.

@@ -984,6 +984,8 @@ namespace EndNote
 			// The sample string has both tall and descending letters, so the full line height is
 			// measured. A 10% gap is added on top, so 13 becomes 14.3.
 			measureStringSize = g.MeasureString("yYWp", lv.Font);
+			g.Dispose();
+			ctl.Dispose();
 			return (float)(measureStringSize.Height + (measureStringSize.Height * 0.1));	// Add 10% for the gap between rows
 		}
 

@@ -279,6 +279,8 @@ namespace EndNote
 			}
 			else
 			{
+				miUndo.Enabled = false;
+				miCxUndo.Enabled = false;
 				miCut.Enabled = false;
 				miCxCut.Enabled = false;
 				miCopy.Enabled = false;
@@ -492,6 +494,8 @@ namespace EndNote
 				catch
 				{
 					MessageBox.Show("Error.  The Current Record does not have a valid saved Reference Type.");
+					pnlScroll.ResumeLayout();
+					Cursor.Current = Cursors.Default;
 					return;
 				}
 				cmbRefType.SelectedItem = RefTypeTable.RefTypeFromID(RefTypeTable.XlatServicesToEN(m_curRecRefTypeID));

@@ -63,6 +63,9 @@ namespace EndNote
 
             try
             {
+                // A connection still open from an earlier call is closed before it is replaced.
+                if (connection != null)
+                    connection.Close();
                 connection = new SqlCeConnection(connstring);
                 try
                 {

@@ -71,6 +71,8 @@ namespace EndNote
 			RegistryKey syncKey = Registry.LocalMachine.CreateSubKey(@"Windows CE Services\Synchronization\Objects");
 			RegistryKey entryKey = syncKey.CreateSubKey("ENPocketPC");
 			entryKey.SetValue("Store",@"\Program Files\EndNote\endevsync.dll");
+			entryKey.Close();
+			syncKey.Close();
 		}
 
 		///<summary>truncate a string to a given pixel width and font</summary>
@@ -90,8 +92,8 @@ namespace EndNote
 
 			// Each pass measures the text with "..." added, even the first, so a string that fits
 			// alone but not with the ellipsis is still shortened. The comparison is strict, so a
-			// result exactly width pixels wide is rejected. width must exceed the width of "..."
-			// alone, since each pass drops one character from the end.
+			// result exactly width pixels wide is rejected. A width no wider than "..." alone leaves
+			// just "...", or an empty input as it is.
 			bool trunc = false;
 			String localString = input;
 
@@ -102,7 +104,7 @@ namespace EndNote
 				int stringWidth = (int)g.MeasureString(test, 
 					font).Width;
 
-				if (stringWidth < width)
+				if (stringWidth < width || localString.Length == 0)
 					break;
 
 				localString = localString.Substring(0, 
