@@ -182,20 +182,23 @@ namespace EndNote.Tests
 
             Assert.Equal(new[] { "1", "Conversion failed: 1" }, new[] { status[0], status[1] });
 
-            // An export that can't be written, here past a file size limit as on a full store.
+            // Files that can't be written, here past a file size limit as on a full store.
             WriteSyncFile("mdata.txt", "");
             WriteSyncFile("adata.txt", Triple(8, 0, 2001, new string('A', 4000)));
             Assert.Equal("0", Sync("phase3", "Lib")[0]);
             using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Minerex\EndNote\Prefs"))
                 key.Flush();
-            using (Process tool = Process.Start(new ProcessStartInfo("bash", "-c \"trap '' XFSZ; ulimit -f 2; exec mono ENFileSync.exe phase2 Lib sync\"")
+            foreach (string[] step in new[] { new[] { "phase2 Lib sync", "Failed to write file: hhadata.txt" }, new[] { "phase4 Lib", "Failed to reset database flags" } })
             {
-                WorkingDirectory = Utils.ExecPath,
-                UseShellExecute = false
-            }))
-                tool.WaitForExit();
-            status = File.ReadAllText(sync.fullPath("status.txt")).Replace("\r", "").Split('\n');
-            Assert.Equal(new[] { "1", "Failed to write file: hhadata.txt" }, new[] { status[0], status[1] });
+                using (Process tool = Process.Start(new ProcessStartInfo("bash", "-c \"trap '' XFSZ; ulimit -f 2; exec mono ENFileSync.exe " + step[0] + "\"")
+                {
+                    WorkingDirectory = Utils.ExecPath,
+                    UseShellExecute = false
+                }))
+                    tool.WaitForExit();
+                status = File.ReadAllText(sync.fullPath("status.txt")).Replace("\r", "").Split('\n');
+                Assert.Equal(new[] { "1", step[1] }, new[] { status[0], status[1] });
+            }
         }
 
         [Fact]

@@ -527,8 +527,10 @@ namespace ENFileSync
     public static String doResetDBFlags(String db_name)
     {
       sqlDB.LibraryName = db_name;
-      sqlDB.DeleteMarkedRecords();
-      sqlDB.ClearAllFlags();
+      if (!sqlDB.DeleteMarkedRecords() || !sqlDB.ClearAllFlags())
+      {
+        return "Failed to reset database flags";
+      }
       return "";
     }
     /// <summary>
