@@ -379,7 +379,11 @@ namespace EndNote
 						}
 						else
 						{
-							m_sqlDB.UpdateRecordByID(recidx, curRecord);
+							if (!m_sqlDB.UpdateRecordByID(recidx, curRecord))
+							{
+								MessageBox.Show("Error Updating Record.");
+								return DialogResult.Cancel;
+							}
 							m_parentForm.EditDataTableRecord(recidx, authors, title, year);
 						}
 					}
