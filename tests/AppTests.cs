@@ -69,6 +69,8 @@ namespace EndNote.Tests
         public void AMissingUserSetLibraryAsksForANewLocationAndMakesItFromTheTemplate()
         {
             NewLibraryLocation();
+            // No ends the program at once.
+            WithDialogs(() => typeof(OpenFile).Assembly.EntryPoint.Invoke(null, null), Answer(DialogResult.No));
             string chosen = Path.Combine(TempDir, "chosen.sdf");
             File.Delete(chosen);
             string asked = "";

@@ -8,8 +8,11 @@ namespace EndNote
         [STAThread]
         static void Main()
         {
-			// The message loop runs until the OpenFile form closes.
-			Application.Run(new OpenFile());
+			// The message loop runs until the OpenFile form closes. A form that closed while it
+			// loaded, because the user chose to exit, runs no loop.
+			OpenFile openFile = new OpenFile();
+			if (!openFile.IsDisposed)
+				Application.Run(openFile);
         }
     }
 }
