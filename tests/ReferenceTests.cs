@@ -396,8 +396,7 @@ static class Driver
         {
             Library(Triple(1, 0, 2001));
             PrefStorage.ShowSplash = false;
-            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Minerex\EndNote\Prefs"))
-                key.Flush();
+            FlushPreferences();
             string driver = Utils.ExecPath + "ExitDriver.exe";
             var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(new System.CodeDom.Compiler.CompilerParameters(
                 new[] { "System.dll", "System.Core.dll", "System.Windows.Forms.dll", Utils.ExecPath + "EndNote.exe" }, driver) { GenerateExecutable = true }, ExitDriver);

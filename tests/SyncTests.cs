@@ -186,8 +186,7 @@ namespace EndNote.Tests
             WriteSyncFile("mdata.txt", "");
             WriteSyncFile("adata.txt", Triple(8, 0, 2001, new string('A', 4000)));
             Assert.Equal("0", Sync("phase3", "Lib")[0]);
-            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Minerex\EndNote\Prefs"))
-                key.Flush();
+            FlushPreferences();
             foreach (string[] step in new[] { new[] { "phase2 Lib sync", "Failed to write file: hhadata.txt" }, new[] { "phase4 Lib", "Failed to reset database flags" } })
             {
                 using (Process tool = Process.Start(new ProcessStartInfo("bash", "-c \"trap '' XFSZ; ulimit -f 2; exec mono ENFileSync.exe " + step[0] + "\"")
@@ -196,7 +195,7 @@ namespace EndNote.Tests
                     UseShellExecute = false
                 }))
                     tool.WaitForExit();
-                status = File.ReadAllText(sync.fullPath("status.txt")).Replace("\r", "").Split('\n');
+                status = Status();
                 Assert.Equal(new[] { "1", step[1] }, new[] { status[0], status[1] });
             }
         }

@@ -91,7 +91,20 @@ namespace EndNote.Tests
         public static string[] Sync(params string[] args)
         {
             typeof(sync).Assembly.EntryPoint.Invoke(null, new object[] { args });
+            return Status();
+        }
+
+        /// <summary>status.txt's lines, as the sync tool last wrote them.</summary>
+        public static string[] Status()
+        {
             return File.ReadAllText(sync.fullPath("status.txt")).Replace("\r", "").Split('\n');
+        }
+
+        /// <summary>Writes the preferences out, so that a program started now reads them.</summary>
+        public static void FlushPreferences()
+        {
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Minerex\EndNote\Prefs"))
+                key.Flush();
         }
 
         public static void WriteSyncFile(string name, string data)
