@@ -43,7 +43,7 @@ namespace EndNote
             refXlatENToServices = new Dictionary<int, int>();
             refXlatServicesToEN = new Dictionary<int,int>();
 
-            string sTranslation = (string)Resources.reftype_xlat;
+            string sTranslation = Resources.reftype_xlat;
 			// A line must have exactly three '|'-separated columns: the first is ignored, the
 			// second is the service number and the third the desktop number. Other lines, such as
 			// blank ones, are skipped. int.Parse accepts trailing whitespace, so a '\r' left by
@@ -79,7 +79,7 @@ namespace EndNote
 			XmlParserContext context = new XmlParserContext(null, null, null, 
 				XmlSpace.None);
 			refTypeNames = new ArrayList();
-            string refTypeString = (string)Resources.RefTypeTable;
+            string refTypeString = Resources.RefTypeTable;
 			string value = "";
 			string refName = null;
 			string refID = null;
@@ -176,11 +176,10 @@ namespace EndNote
 		/// <returns>Reference Type as string matching value in RefType table</returns>
 		public static string RefTypeFromID(int refTypeID)
 		{
-			// "<BAD>" here matches RefType.NameInvalid.
 			if (refTypes.ContainsKey(refTypeID))
 				return refTypes[refTypeID].Name;
 			else
-				return "<BAD>";
+				return RefType.NameInvalid;
 		}
 		
 		/// <summary>
@@ -193,10 +192,10 @@ namespace EndNote
 			// IDict to string
 			foreach (int key in refTypes.Keys)
 				if (refTypes[key].Name == name)
-					return (int)key;
-			// -1 when nothing matches. Matching is exact and case-sensitive, and the first hit
-			// wins.
-			return -1;
+					return key;
+			// RefTypeInvalid when nothing matches. Matching is exact and case-sensitive, and the
+			// first hit wins.
+			return RefType.RefTypeInvalid;
 		}
 		
 		/// <summary>
@@ -213,7 +212,7 @@ namespace EndNote
 				return refType.GetFieldNameFromID(fieldID);
 			}
 			else
-				return "<BAD>";
+				return RefType.NameInvalid;
 		}
 		
 		/// <summary>
@@ -230,7 +229,7 @@ namespace EndNote
 				return refType.GetFieldIDFromName(fieldName);
 			}
 			else
-				return -1;
+				return RefType.FieldInvalid;
 		}
 		
 		/// <summary>
@@ -324,7 +323,7 @@ namespace EndNote
 			// Returns -1 for a number with no table entry.
 			try
 			{
-				return (int)refXlatENToServices[enRef];
+				return refXlatENToServices[enRef];
 			}
 			catch
 			{
@@ -342,7 +341,7 @@ namespace EndNote
 			// Returns -1 for a number with no table entry.
 			try
 			{
-				return (int)refXlatServicesToEN[serRef];
+				return refXlatServicesToEN[serRef];
 			}
 			catch
 			{
@@ -444,9 +443,9 @@ namespace EndNote
 				{
 					fieldEntry = refFields[key];
 					if (fieldEntry.Name == fieldName)
-						return (int)key;
+						return key;
 				}
-				return -1;
+				return FieldInvalid;
 			}
 		
 			public bool FieldIDList(ref ArrayList ids)
@@ -458,12 +457,11 @@ namespace EndNote
 					ids.Clear();
 					foreach (int key in refFields.Keys)
 					{
-						ids.Add((int)key);
+						ids.Add(key);
 					}
 				}
-				catch (Exception e)
+				catch (Exception)
 				{
-					string s = e.Message;
 					return false;
 				}
 				return true;
@@ -479,9 +477,8 @@ namespace EndNote
 						names.Add(fieldEntry.Name);
 					}
 				}
-				catch (Exception e)
+				catch (Exception)
 				{
-					string s = e.Message;
 					return false;
 				}
 				return true;
@@ -518,7 +515,7 @@ namespace EndNote
 					try
 					{
 						// open the reader and read the FieldMap resource
-						XmlTextReader reader = new XmlTextReader ((string)Resources.FieldMap, 
+						XmlTextReader reader = new XmlTextReader (Resources.FieldMap, 
 							XmlNodeType.Element, context);
 						while (reader.Read())
 						{
@@ -609,7 +606,7 @@ namespace EndNote
 					if (pathMap.ContainsKey(path))
 						return pathMap[path];
 					else
-						return -1;
+						return FieldInvalid;
 				}
 
 				/// <summary>
@@ -622,7 +619,7 @@ namespace EndNote
 					if (sqlMap.ContainsKey(sql))
 						return sqlMap[sql];
 					else
-						return -1;
+						return FieldInvalid;
 				}
 
 				/// <summary>

@@ -216,11 +216,11 @@ namespace EndNote
             if (ret)
             {
                 string sqlName;
-                // Fields whose ID has no SQL column map to "<BAD>" and are skipped.
+                // Fields whose ID has no SQL column map to NameInvalid and are skipped.
                 foreach (int key in record.Keys)
                 {                    
                     sqlName = RefTypeTable.RefType.XMLMap.GetSqlForFieldID(key);
-                    if (sqlName != "<BAD>")
+                    if (sqlName != RefTypeTable.RefType.NameInvalid)
                     {
                         sqlColValues += ", " + sqlName + " = '" + sqlEncode(record[key]) + "'";
                     }
@@ -352,7 +352,7 @@ namespace EndNote
         public bool ConvertRSXMLToRecord(string inXML, ref Dictionary<int, string> record)
         {
             record.Clear();
-            string styles = _stripStyles(inXML);
+            string strippedXML = _stripStyles(inXML);
 
             bool ret = true;
 
@@ -367,7 +367,7 @@ namespace EndNote
                 string fullPath = "";
                 string tagData = "";
                 System.Xml.XmlTextReader tr = new XmlTextReader(
-                    styles, System.Xml.XmlNodeType.Element, pcxt);
+                    strippedXML, System.Xml.XmlNodeType.Element, pcxt);
 
                 while (tr.Read())
                 {
@@ -389,10 +389,9 @@ namespace EndNote
 
                         // Check to see if a matching item exists in the XML-SQL table
                         fullPath = path.PathString;
-                        string fullTag = tr.Name;
                         int fieldID = RefTypeTable.RefType.XMLMap.GetFieldIDForPath(fullPath);
 
-                        if (fieldID != -1)
+                        if (fieldID != RefTypeTable.RefType.FieldInvalid)
                         {
                             // Multi-valued ("M") fields gather repeated elements into one value
                             // joined by CRLF. For example, two author elements "A" and "B" give
@@ -457,7 +456,7 @@ namespace EndNote
                     sqlName = RefTypeTable.RefType.XMLMap.GetSqlForFieldID(key);
                     // Unmapped fields and empty values are left out, so those columns take their
                     // database defaults.
-                    if (sqlName != "<BAD>" && record[key].Length > 0)
+                    if (sqlName != RefTypeTable.RefType.NameInvalid && record[key].Length > 0)
                     {
 
                         sqlFields = sqlFields + "," + sqlName;
@@ -1023,7 +1022,7 @@ namespace EndNote
 
             // The column-to-field-ID map is built once, from the first row's schema, and reused
             // for every later row.
-            bool msNotGot = true;
+            bool lookupNotBuilt = true;
             ArrayList fieldIDLookup = new ArrayList();
             SqlCeDataReader reader = null;
             SqlCeCommand cmd = connection.CreateCommand();
@@ -1036,9 +1035,9 @@ namespace EndNote
                 // Get tag names
                 while (reader.Read())
                 {
-                    if (msNotGot)
+                    if (lookupNotBuilt)
                     {
-                        msNotGot = false;
+                        lookupNotBuilt = false;
 
                         // set up the return containers, and a mapping from return index to fieldID
                         for (int i = 0; i < reader.FieldCount; ++i)
@@ -1046,12 +1045,12 @@ namespace EndNote
                             string sqlName = reader.GetName(i);
                             int fieldID = RefTypeTable.RefType.XMLMap.GetFieldIDForSql(sqlName);
 
-                            // The lookup keeps one entry per column, including -1, so the indexes
-                            // stay aligned with reader positions.
+                            // The lookup keeps one entry per column, including FieldInvalid, so the
+                            // indexes stay aligned with reader positions.
                             fieldIDLookup.Add(fieldID);
 
                             // if marked internal, skip it on further processing.
-                            if (fieldID != -1)
+                            if (fieldID != RefTypeTable.RefType.FieldInvalid)
                             {
                                 result[fieldID] = new ArrayList();
                             }
@@ -1064,7 +1063,7 @@ namespace EndNote
                         int fieldID = (int) fieldIDLookup[i];
 
                         // if marked internal, skip it on further processing.
-                        if (fieldID != -1)
+                        if (fieldID != RefTypeTable.RefType.FieldInvalid)
                         {
                             if (reader.IsDBNull(i))
                             {
@@ -1155,10 +1154,8 @@ namespace EndNote
         /// <returns></returns>
         static public string _stripStyles(string input)
         {
-            string inCopy = input;
-
             // Split the XML at every < into a series of elements
-            string[] tagSplit = inCopy.Split('<');
+            string[] tagSplit = input.Split('<');
 
             // Go through the styles by splitting with "<"
             // it creates an extra blank at the front...
@@ -1230,7 +1227,7 @@ namespace EndNote
                 {
                     // The values are the decoded string forms of the DeviceId column, held under
                     // this field ID.
-                    recIds = result[21508];
+                    recIds = result[(int)Utils.FieldIDs.fSQLCE_DEVICEID];
                 }
             }
 

@@ -272,7 +272,6 @@ namespace EndNote
 			if (sTagIndex != -1 && eTagIndex != -1){
 				sTagIndex += sTag.Length;
 				int length = eTagIndex - sTagIndex;
-				string default2 = xml.Substring(sTagIndex,length);
 				xml = xml.Remove(sTagIndex,length);
 				xml = xml.Insert(sTagIndex,content);
 			}
