@@ -13,7 +13,7 @@ namespace EndNote
 	/// </summary>
 	public class Record : System.Windows.Forms.Form
 	{
-		private int m_curRecIdx;
+		private int m_curDeviceId;
 		private RecList m_parentForm;
 		private SQLDB m_sqlDB;
 		private bool m_newRecord;
@@ -122,7 +122,7 @@ namespace EndNote
 				GenerateFields();
 				m_bFirstTime = false;
 			}
-			m_curRecIdx = -1;
+			m_curDeviceId = -1;
 			m_currentField = null;
 			m_bCancelled = false;
 
@@ -132,10 +132,10 @@ namespace EndNote
 			}
 			else
 			{
-				// Despite the name, m_curRecIdx holds SelectedDeviceId. That is the ID passed to
-				// GetRecordByID, UpdateRecordByID and SetRecDeleted. It stays -1 for a new record.
-				m_curRecIdx = m_parentForm.SelectedDeviceId;
-				ReadRecord(m_curRecIdx);
+				// m_curDeviceId is the ID passed to GetRecordByID, UpdateRecordByID and
+				// SetRecDeleted. It stays -1 for a new record.
+				m_curDeviceId = m_parentForm.SelectedDeviceId;
+				ReadRecord(m_curDeviceId);
 			}
 			tabControl1.SelectedIndex = 0;
 			SetArrowsVisible();
@@ -151,7 +151,7 @@ namespace EndNote
 			// event and write the record if it has changed and the user is OK with that.
 			if (!m_bCancelled)
 			{
-				if (DialogResult.Cancel == WriteRecord(m_curRecIdx, true))
+				if (DialogResult.Cancel == WriteRecord(m_curDeviceId, true))
 				{
 					e.Cancel = true;
 					return;
@@ -300,7 +300,7 @@ namespace EndNote
 		/// no prompt is shown and Yes is returned without writing anything. A "No" answer returns
 		/// No, also without writing. Callers treat only Cancel as "stay on this record".
 		/// </summary>
-		private DialogResult WriteRecord(int recidx, bool promptFirst)
+		private DialogResult WriteRecord(int deviceId, bool promptFirst)
 		{
 			string authors = "";
 			string year = "";
@@ -313,17 +313,17 @@ namespace EndNote
 			{
 				if (child is ExpandingTextField)
 				{
-					if (((ExpandingTextField)child).FieldId == 2)
+					if (((ExpandingTextField)child).FieldId == (int)Utils.FieldIDs.fAUTHOR)
 					{
 						authors = ((ExpandingTextField)child).Text;
 					}
-					if (((ExpandingTextField)child).FieldId == 3)
-					{
-						title = ((ExpandingTextField)child).Text;
-					}
-					if (((ExpandingTextField)child).FieldId == 4)
+					if (((ExpandingTextField)child).FieldId == (int)Utils.FieldIDs.fYEAR)
 					{
 						year = ((ExpandingTextField)child).Text;
+					}
+					if (((ExpandingTextField)child).FieldId == (int)Utils.FieldIDs.fTITLE)
+					{
+						title = ((ExpandingTextField)child).Text;
 					}
 					if (((ExpandingTextField)child).TextChanged)
 					{
@@ -337,7 +337,7 @@ namespace EndNote
 			// the user picked another reference type. That change alone is enough to save.
 			if (m_curRecRefTypeID != m_lastReadRefTypeID)
 			{
-				curRecord[1] = m_curRecRefTypeID.ToString(); // Ref Type
+				curRecord[(int)Utils.FieldIDs.fREFERENCE_TYPE] = m_curRecRefTypeID.ToString();
 				noticeChanged = true;
 			}
 
@@ -365,26 +365,26 @@ namespace EndNote
 						// unchanged type would otherwise be missing from curRecord.
 						if (m_newRecord == true)
 						{
-							string fieldName = (string)cmbRefType.SelectedItem;
-							int iServReftype = RefTypeTable.RefTypeIDFromName(fieldName);
-							string iENReftype = RefTypeTable.XlatENToServices(iServReftype).ToString();
-							curRecord[1] = iENReftype; // Ref Type
+							string refTypeName = (string)cmbRefType.SelectedItem;
+							int enRefType = RefTypeTable.RefTypeIDFromName(refTypeName);
+							string servicesRefType = RefTypeTable.XlatENToServices(enRefType).ToString();
+							curRecord[(int)Utils.FieldIDs.fREFERENCE_TYPE] = servicesRefType;
 							int newRecID = 0;
 							if (!m_sqlDB.AddRecord(curRecord, ref newRecID))
 							{
 								MessageBox.Show("Error Adding Record.");
 								return DialogResult.Cancel;
 							}
-							m_parentForm.AddDataTableRecord(newRecID, authors, title, year);
+							m_parentForm.AddDataTableRecord(newRecID, authors, year, title);
 						}
 						else
 						{
-							if (!m_sqlDB.UpdateRecordByID(recidx, curRecord))
+							if (!m_sqlDB.UpdateRecordByID(deviceId, curRecord))
 							{
 								MessageBox.Show("Error Updating Record.");
 								return DialogResult.Cancel;
 							}
-							m_parentForm.EditDataTableRecord(recidx, authors, title, year);
+							m_parentForm.EditDataTableRecord(deviceId, authors, year, title);
 						}
 					}
 				}
@@ -401,9 +401,9 @@ namespace EndNote
 			if (!m_prevRefType.Equals(choice))
 			{
 				m_prevRefType = choice;
-				int fieldID = RefTypeTable.RefTypeIDFromName(choice);
-				m_curRecRefTypeID = RefTypeTable.XlatENToServices(fieldID);
-				SetFieldsToRefType(fieldID);
+				int refTypeID = RefTypeTable.RefTypeIDFromName(choice);
+				m_curRecRefTypeID = RefTypeTable.XlatENToServices(refTypeID);
+				SetFieldsToRefType(refTypeID);
 			}
 		}
 
@@ -414,9 +414,9 @@ namespace EndNote
 				if (child is ExpandingTextField)
 				{
 					string fieldName = RefTypeTable.FieldNameFromID(((ExpandingTextField)child).FieldId, refType);
-					// "<BAD>" marks a field ID that the ref type does not use; such fields are
+					// NameInvalid marks a field ID that the ref type does not use; such fields are
 					// hidden.
-					if (fieldName != "<BAD>")
+					if (fieldName != RefTypeTable.RefType.NameInvalid)
 					{
 						((ExpandingTextField)child).Title = fieldName;
 						((ExpandingTextField)child).Show();
@@ -443,13 +443,13 @@ namespace EndNote
 			// controls start hidden, and SetFieldsToRefType shows the ones for the current type.
 			RefTypeTable.GetFieldIDs(31, ref arrFieldIDs);
 			RefTypeTable.GetFieldNames(31, ref arrFieldNames);
-			addField("rec-number", "", 16386, true);
-			addField("foreign-key", "", 21504, true);
+			addField("rec-number", "", (int)Utils.FieldIDs.fRECNUM, true);
+			addField("foreign-key", "", (int)Utils.FieldIDs.fFOREIGN_KEYS, true);
 			for (int i = 0; i < arrFieldIDs.Count; i++)
 			{
 				// Field 23 still gets a hidden control. That control is the copy WriteRecord
 				// reads, while the user edits fldNotes on the Notes tab.
-				if ((int)arrFieldIDs[i] == 23)
+				if ((int)arrFieldIDs[i] == (int)Utils.FieldIDs.fNOTES)
 				{
 					fldNotes.Text = "";
 					// Notes field on separate TextBox tab
@@ -469,9 +469,9 @@ namespace EndNote
 			cmbRefType.SelectedItem = PrefStorage.DefaultReftype;
 			SetDefaultValues();
 			miShowEmpty.Checked = true;
-			int fieldID = RefTypeTable.RefTypeIDFromName((string)cmbRefType.SelectedItem);
-			SetFieldsToRefType(fieldID);
-			m_curRecRefTypeID = RefTypeTable.XlatENToServices(fieldID);
+			int refTypeID = RefTypeTable.RefTypeIDFromName((string)cmbRefType.SelectedItem);
+			SetFieldsToRefType(refTypeID);
+			m_curRecRefTypeID = RefTypeTable.XlatENToServices(refTypeID);
 			// Equal IDs mean the default type alone does not make the record dirty. At least one
 			// field edit is still needed to save.
 			m_lastReadRefTypeID = m_curRecRefTypeID;
@@ -479,7 +479,7 @@ namespace EndNote
 			Cursor.Current = Cursors.Default;
 		}
 
-		private void ReadRecord(int recIdx)
+		private void ReadRecord(int deviceId)
 		{
 			Cursor.Current = Cursors.WaitCursor;
 
@@ -488,11 +488,11 @@ namespace EndNote
 			bool hidden;
 			Dictionary<int, string> curRecord = new Dictionary<int, string>();
 
-			if (m_sqlDB.GetRecordByID(recIdx, ref curRecord))
+			if (m_sqlDB.GetRecordByID(deviceId, ref curRecord))
 			{
 				try 
 				{
-					m_curRecRefTypeID = Convert.ToInt16(curRecord[1]);
+					m_curRecRefTypeID = Convert.ToInt16(curRecord[(int)Utils.FieldIDs.fREFERENCE_TYPE]);
 					m_lastReadRefTypeID = m_curRecRefTypeID;
 				}
 				catch
@@ -503,30 +503,32 @@ namespace EndNote
 					return;
 				}
 				cmbRefType.SelectedItem = RefTypeTable.RefTypeFromID(RefTypeTable.XlatServicesToEN(m_curRecRefTypeID));
-				int fieldID = RefTypeTable.RefTypeIDFromName((string)cmbRefType.SelectedItem);
-				SetFieldsToRefType(fieldID);
+				int refTypeID = RefTypeTable.RefTypeIDFromName((string)cmbRefType.SelectedItem);
+				SetFieldsToRefType(refTypeID);
 
-				foreach (Int32 keyString in curRecord.Keys)
+				foreach (int fieldID in curRecord.Keys)
 				{
 					hidden = false;
 					// Empty values are hidden only for an existing record while "Show Empty
 					// Fields" is unchecked.
-					if ((recIdx != -1) && (!miShowEmpty.Checked) && (curRecord[keyString].Length <= 0))
+					if ((deviceId != -1) && (!miShowEmpty.Checked) && (curRecord[fieldID].Length <= 0))
 					{
 						hidden = true;
 					}
-					if (keyString == 23)
+					if (fieldID == (int)Utils.FieldIDs.fNOTES)
 					{
 						hidden = true;
 						// fldNotes is set before SetFieldData so that the copy made by its
 						// TextChanged handler is overwritten. SetFieldData then clears the flag,
 						// so loading never counts as an edit.
-						fldNotes.Text = curRecord[keyString];
+						fldNotes.Text = curRecord[fieldID];
 					}
-					SetFieldData(keyString, curRecord[keyString], hidden, true);
+					SetFieldData(fieldID, curRecord[fieldID], hidden, true);
 				}
-				// Keys 2, 3 and 16386 must all be present in curRecord, or the indexer throws.
-				string summaryStr = formatHeader(curRecord[2].ToString(), curRecord[3].ToString(), curRecord[16386].ToString());
+				// The author, year and record number must all be present in curRecord, or the
+				// indexer throws.
+				string summaryStr = formatHeader(curRecord[(int)Utils.FieldIDs.fAUTHOR], curRecord[(int)Utils.FieldIDs.fYEAR],
+					curRecord[(int)Utils.FieldIDs.fRECNUM]);
 				lblNotesRecHeader.Text = "Notes:" + summaryStr;
 				lblSummaryRecHeader.Text = summaryStr;
 			}					
@@ -634,7 +636,7 @@ namespace EndNote
 			{
 				// Pending changes are saved or dismissed before the index moves. Cancel keeps the
 				// current record shown.
-				if (DialogResult.Cancel == WriteRecord(m_curRecIdx, true))
+				if (DialogResult.Cancel == WriteRecord(m_curDeviceId, true))
 				{
 					return;
 				}
@@ -642,8 +644,8 @@ namespace EndNote
 				SetArrowsVisible();
 				// SelectedDeviceId must be read after DataTableIndex changes, because it follows
 				// that index.
-				m_curRecIdx = m_parentForm.SelectedDeviceId;
-				ReadRecord(m_curRecIdx);
+				m_curDeviceId = m_parentForm.SelectedDeviceId;
+				ReadRecord(m_curDeviceId);
 				btnRight.Visible = true;
 			}
 		}
@@ -654,14 +656,14 @@ namespace EndNote
 		{
 			if (m_parentForm.DataTableIndex < m_parentForm.DataTableRows - 1)
 			{
-				if (DialogResult.Cancel == WriteRecord(m_curRecIdx, true))
+				if (DialogResult.Cancel == WriteRecord(m_curDeviceId, true))
 				{
 					return;
 				}
 				m_parentForm.DataTableIndex ++;
 				SetArrowsVisible();
-				m_curRecIdx = m_parentForm.SelectedDeviceId;
-				ReadRecord(m_curRecIdx);
+				m_curDeviceId = m_parentForm.SelectedDeviceId;
+				ReadRecord(m_curDeviceId);
 				btnLeft.Visible = true;
 			}
 		}
@@ -671,8 +673,8 @@ namespace EndNote
 		{
 			if (!m_newRecord)
 			{
-				m_sqlDB.SetRecDeleted(m_curRecIdx);
-				m_parentForm.DeleteDataTableRecord(m_curRecIdx);
+				m_sqlDB.SetRecDeleted(m_curDeviceId);
+				m_parentForm.DeleteDataTableRecord(m_curDeviceId);
 			}
 			// Setting m_bCancelled makes Record_Closing skip the save prompt. A new record has no
 			// stored row, so it is only closed.
@@ -744,7 +746,7 @@ namespace EndNote
 			// open.
 			if (m_currentField != null)
 			{
-				if (m_currentField.FieldId == 23)
+				if (m_currentField.FieldId == (int)Utils.FieldIDs.fNOTES)
 				{
 					return fldNotes;
 				}
@@ -820,13 +822,13 @@ namespace EndNote
 				return;
 			}
 			// The record is read again below, so pending changes are saved or dismissed first.
-			if (DialogResult.Cancel == WriteRecord(m_curRecIdx, true))
+			if (DialogResult.Cancel == WriteRecord(m_curDeviceId, true))
 			{
 				return;
 			}
 			miShowEmpty.Checked = !miShowEmpty.Checked;
 			Utils.ShowEmptyFields = miShowEmpty.Checked;
-			ReadRecord(m_curRecIdx);
+			ReadRecord(m_curDeviceId);
 		}
 		#endregion
 
@@ -882,7 +884,7 @@ namespace EndNote
 			{
 				if (child is ExpandingTextField)
 				{
-					if (((ExpandingTextField)child).FieldId == 23)
+					if (((ExpandingTextField)child).FieldId == (int)Utils.FieldIDs.fNOTES)
 					{
 						return ((ExpandingTextField)child);
 					}
@@ -897,7 +899,7 @@ namespace EndNote
 		/// </summary>
 		private void fldNotes_LostFocus(object sender, System.EventArgs e)
 		{
-			SetFieldData(23, fldNotes.Text, true, false);
+			SetFieldData((int)Utils.FieldIDs.fNOTES, fldNotes.Text, true, false);
 		}
 
 		private void fldNotes_GotFocus(object sender, System.EventArgs e)
