@@ -186,7 +186,7 @@ namespace EndNote.Tests
                 {
                     Assert.Equal(file, Find<TextBox>(prefs, "txtLibraryFile").Text);
                     Find<CheckBox>(prefs, "chkFastSearch").Checked = true;
-                    Find<ComboBox>(prefs, "mnuRefType").SelectedItem = "Book";
+                    Find<ComboBox>(prefs, "cmbRefType").SelectedItem = "Book";
                     Click(prefs, "mnuCancel_Click");
                 });
                 Assert.False(PrefStorage.FastSearch);
@@ -195,7 +195,7 @@ namespace EndNote.Tests
                 {
                     Find<CheckBox>(prefs, "chkFastSearch").Checked = true;
                     Find<CheckBox>(prefs, "chkShowSplash").Checked = true;
-                    Find<ComboBox>(prefs, "mnuRefType").SelectedItem = "Book";
+                    Find<ComboBox>(prefs, "cmbRefType").SelectedItem = "Book";
                     prefs.Close();
                 });
 

@@ -14,8 +14,8 @@ namespace EndNote
         private System.ComponentModel.IContainer components = null;
         private MainMenu openMenu;
         private MenuItem mnuOptions;
-        private MenuItem DoAbout;
-        private MenuItem DoPrefs;
+        private MenuItem mnuAbout;
+        private MenuItem mnuPrefs;
         private MenuItem mnuMenu;
         private Panel pnlOpenHeader;
         private Label lblLine;
@@ -60,8 +60,8 @@ namespace EndNote
             ListViewItem listViewItem1 = new ListViewItem();
             this.openMenu = new MainMenu();
             this.mnuOptions = new MenuItem();
-            this.DoAbout = new MenuItem();
-            this.DoPrefs = new MenuItem();
+            this.mnuAbout = new MenuItem();
+            this.mnuPrefs = new MenuItem();
             this.mnuMenu = new MenuItem();
             this.mnuGen1Rec = new MenuItem();
             this.mnuGen3Recs = new MenuItem();
@@ -92,19 +92,19 @@ namespace EndNote
             // 
             // mnuOptions
             // 
-            this.mnuOptions.MenuItems.Add(this.DoAbout);
-            this.mnuOptions.MenuItems.Add(this.DoPrefs);
+            this.mnuOptions.MenuItems.Add(this.mnuAbout);
+            this.mnuOptions.MenuItems.Add(this.mnuPrefs);
             this.mnuOptions.Text = "Options";
             // 
-            // DoAbout
+            // mnuAbout
             // 
-            this.DoAbout.Text = "About";
-            this.DoAbout.Click += new EventHandler(this.mnuAbout_Click);
+            this.mnuAbout.Text = "About";
+            this.mnuAbout.Click += new EventHandler(this.mnuAbout_Click);
             // 
-            // DoPrefs
+            // mnuPrefs
             // 
-            this.DoPrefs.Text = "Preferences";
-            this.DoPrefs.Click += new EventHandler(this.mnuPrefs_Click);
+            this.mnuPrefs.Text = "Preferences";
+            this.mnuPrefs.Click += new EventHandler(this.mnuPrefs_Click);
             // 
             // mnuMenu
             // 
@@ -117,7 +117,7 @@ namespace EndNote
             this.mnuMenu.MenuItems.Add(this.menuItem1);
             this.mnuMenu.MenuItems.Add(this.mnuExit);
             this.mnuMenu.Text = "Menu";
-            this.mnuMenu.Popup += new EventHandler(this.menuItem2_Popup);
+            this.mnuMenu.Popup += new EventHandler(this.mnuMenu_Popup);
             // 
             // mnuGen1Rec
             // 
@@ -285,9 +285,9 @@ namespace EndNote
                     MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
                 if (res == DialogResult.Yes)
                 {
-                    Form newFile = new Prefs(true);
-                    newFile.ShowDialog();
-                    newFile.Dispose();
+                    Form newPrefs = new Prefs(true);
+                    newPrefs.ShowDialog();
+                    newPrefs.Dispose();
                     if (savePath == PrefStorage.LibraryLocation)
                     {
                         // the user didn't change it.
@@ -509,9 +509,9 @@ namespace EndNote
                     MessageBox.Show(resA);
 
                 Dictionary<int, string> moreVals = new Dictionary<int, string>();
-                moreVals[2] = "field2";
-                moreVals[3] = "field3";
-                moreVals[4] = "field4";
+                moreVals[(int)Utils.FieldIDs.fAUTHOR] = "field2";
+                moreVals[(int)Utils.FieldIDs.fYEAR] = "field3";
+                moreVals[(int)Utils.FieldIDs.fTITLE] = "field4";
 
                 if (!sqlDB.UpdateRecordByID(552, moreVals))
                 {
@@ -585,7 +585,7 @@ namespace EndNote
             UpdateMenus();
         }
 
-        private void menuItem2_Popup(object sender, EventArgs e)
+        private void mnuMenu_Popup(object sender, EventArgs e)
         {
             UpdateMenus();
         }

@@ -277,7 +277,7 @@ namespace EndNote
     {
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.MainMenu menu1;
-        private System.Windows.Forms.ComboBox mnuRefType;
+        private System.Windows.Forms.ComboBox cmbRefType;
         private System.Windows.Forms.CheckBox chkShowSplash;
         private System.Windows.Forms.Label label1;
         private System.Windows.Forms.Panel pnlPrefsHeader;
@@ -315,7 +315,7 @@ namespace EndNote
         {
             this.menu1 = new System.Windows.Forms.MainMenu();
             this.mnuCancel = new System.Windows.Forms.MenuItem();
-            this.mnuRefType = new System.Windows.Forms.ComboBox();
+            this.cmbRefType = new System.Windows.Forms.ComboBox();
             this.chkShowSplash = new System.Windows.Forms.CheckBox();
             this.label1 = new System.Windows.Forms.Label();
             this.pnlPrefsHeader = new System.Windows.Forms.Panel();
@@ -346,12 +346,12 @@ namespace EndNote
             this.mnuCancel.Text = "Cancel";
             this.mnuCancel.Click += new System.EventHandler(this.mnuCancel_Click);
             // 
-            // mnuRefType
+            // cmbRefType
             // 
-            this.mnuRefType.Location = new System.Drawing.Point(7, 94);
-            this.mnuRefType.Name = "mnuRefType";
-            this.mnuRefType.Size = new System.Drawing.Size(204, 22);
-            this.mnuRefType.TabIndex = 0;
+            this.cmbRefType.Location = new System.Drawing.Point(7, 94);
+            this.cmbRefType.Name = "cmbRefType";
+            this.cmbRefType.Size = new System.Drawing.Size(204, 22);
+            this.cmbRefType.TabIndex = 0;
             // 
             // chkShowSplash
             // 
@@ -407,7 +407,7 @@ namespace EndNote
             // tabPage1
             // 
             this.tabPage1.Controls.Add(this.label1);
-            this.tabPage1.Controls.Add(this.mnuRefType);
+            this.tabPage1.Controls.Add(this.cmbRefType);
             this.tabPage1.Controls.Add(this.chkShowSplash);
             this.tabPage1.Location = new System.Drawing.Point(0, 0);
             this.tabPage1.Name = "tabPage1";
@@ -517,11 +517,11 @@ namespace EndNote
             // select an entry already in the list.
             foreach (string refType in RefTypeTable.GetRefTypeNames())
             {
-                mnuRefType.Items.Add(refType);
+                cmbRefType.Items.Add(refType);
             }
             
             chkShowSplash.Checked = PrefStorage.ShowSplash;
-            mnuRefType.SelectedItem = PrefStorage.DefaultReftype;
+            cmbRefType.SelectedItem = PrefStorage.DefaultReftype;
             txtLibraryFile.Text = PrefStorage.LibraryLocation;
             chkFastSearch.Checked = PrefStorage.FastSearch;
             
@@ -575,7 +575,7 @@ namespace EndNote
             }
             
             PrefStorage.ShowSplash = chkShowSplash.Checked;
-            PrefStorage.DefaultReftype = (string)mnuRefType.SelectedItem;
+            PrefStorage.DefaultReftype = (string)cmbRefType.SelectedItem;
             PrefStorage.LibraryLocation = txtLibraryFile.Text;
             PrefStorage.FastSearch = chkFastSearch.Checked;
             
