@@ -255,9 +255,9 @@ namespace ENFileSync
       System.IO.File.Delete(fullPath("hhmdata.txt"));
       if (sqlDB.GetListOfModifiedRecords(ref arr))
       {
-        foreach (string aststr in arr)
+        foreach (string recId in arr)
         {
-          int index = int.Parse(aststr);
+          int index = int.Parse(recId);
           if (sqlDB.GetSingleFieldByName(index, "DeskTopId", ref hid))
           {
             try
@@ -313,9 +313,9 @@ namespace ENFileSync
       System.IO.File.Delete(fullPath("hhadata.txt"));
       if (sqlDB.GetListOfAddedRecords(ref arr))
       {
-        foreach (string aststr in arr)
+        foreach (string recId in arr)
         {
-          int index = int.Parse(aststr);
+          int index = int.Parse(recId);
           if (sqlDB.GetSingleFieldByName(index, "DeskTopId", ref hval))
           {
             if (hval.Length > 0)
@@ -367,9 +367,9 @@ namespace ENFileSync
       System.IO.File.Delete(fullPath("hhddata.txt"));
       if (sqlDB.GetListOfDeletedRecords(ref arr))
       {
-        foreach (string aststr in arr)
+        foreach (string recId in arr)
         {
-          int index = int.Parse(aststr);
+          int index = int.Parse(recId);
           if (sqlDB.GetSingleFieldByName(index, "DeskTopId", ref hval))
           {
             ret = ret + hval + delim + index.ToString() + delim;
@@ -499,7 +499,7 @@ namespace ENFileSync
     public static String doReadDeletedFile()
     {
       string fileRecords = readFile("ddata.txt");
-      int ride;
+      int deviceId;
       
       if (fileRecords.Length > 0)
       {
@@ -507,10 +507,10 @@ namespace ENFileSync
         // Every entry is a handheld id to delete, one per NUL-terminated field.
         for (int i = 0; i < recs.Length-1; i++)
         {
-          ride = Int32.Parse(recs[i]);
-          if (!sqlDB.DeleteRecord(ride))
+          deviceId = Int32.Parse(recs[i]);
+          if (!sqlDB.DeleteRecord(deviceId))
           {
-            return "Faild to delete record: " + ride.ToString();
+            return "Faild to delete record: " + deviceId.ToString();
           }
         }
       }

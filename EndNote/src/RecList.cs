@@ -571,7 +571,7 @@ namespace EndNote
 						case SelectMode.SelectCurrentRec:
 							// The item just added is at Items.Count - 1, so this matches the
 							// stored view index against the view row being shown.
-							if (((m_selectedDataTableIndex)) == (vscSummary.Value + (lvSummary.Items.Count - 1)))
+							if (m_selectedDataTableIndex == vscSummary.Value + lvSummary.Items.Count - 1)
 							{
 								lvi.Selected = true;
 								lvi.Focused = true;
@@ -619,8 +619,6 @@ namespace EndNote
 		private void setFindMode(bool bMode)
 		{
 			m_searchCountDown=0;
-			ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(RecList));
-
 
 			bFinding = bMode;
 
@@ -880,8 +878,8 @@ namespace EndNote
 
 			// Scroll listview down if down cursor pressed and currently displayed item is the bottom row displayed in list view.
 			if (e.KeyCode == Keys.Down && 
-				(lvSummary.SelectedIndices[0]) == (m_visibleGridRows) &&
-				(vscSummary.Value) < vscSummary.Maximum)
+				lvSummary.SelectedIndices[0] == m_visibleGridRows &&
+				vscSummary.Value < vscSummary.Maximum)
 			{
 				e.Handled = true;
 				m_selectionMode=SelectMode.SelectLast;
@@ -901,8 +899,8 @@ namespace EndNote
 				m_gridFindText += Convert.ToChar(e.KeyValue).ToString().ToLower();
 				// The trailing space makes sure there is always a second element. "author DESC"
 				// gives {"author","DESC",""}, "author" gives {"author",""} and "" gives {"",""}.
-				string[] hackArray = (m_listViewSortColumn + " ").Split(' ');
-				GridFindText(m_gridFindText, hackArray[0], hackArray[1]);
+				string[] sortParts = (m_listViewSortColumn + " ").Split(' ');
+				GridFindText(m_gridFindText, sortParts[0], sortParts[1]);
 				e.Handled = true;
 			}
 
@@ -910,8 +908,8 @@ namespace EndNote
 			{
 				m_gridFindCountDown = GRID_FIND_COUNTDOWN;
 				m_gridFindText = m_gridFindText.Substring(0, m_gridFindText.Length-1);
-				string[] hackArray = (m_listViewSortColumn + " ").Split(' ');
-				GridFindText(m_gridFindText, hackArray[0], hackArray[1]);
+				string[] sortParts = (m_listViewSortColumn + " ").Split(' ');
+				GridFindText(m_gridFindText, sortParts[0], sortParts[1]);
 				e.Handled = true;
 			}
 		}
