@@ -198,8 +198,8 @@ namespace EndNote.Tests
             });
 
             Assert.Equal(new[] { "1999", "A New Title" }, new[] { row[1], row[2] });
-            Assert.Equal("A New Title", Stored(1)[4]);
-            Assert.Equal("1999", Stored(1)[3]);
+            Assert.Equal("A New Title", Stored(1)[(int)Utils.FieldIDs.fTITLE]);
+            Assert.Equal("1999", Stored(1)[(int)Utils.FieldIDs.fYEAR]);
         }
 
         [Fact]
@@ -225,7 +225,7 @@ namespace EndNote.Tests
                 }, Answer(DialogResult.No));
             });
 
-            Assert.Equal("Title 1", Stored(1)[4]);
+            Assert.Equal("Title 1", Stored(1)[(int)Utils.FieldIDs.fTITLE]);
         }
 
         [Fact]
@@ -249,8 +249,8 @@ namespace EndNote.Tests
             });
 
             Assert.Contains("Unable to Save", message);
-            Assert.Equal("New, N.", Stored(2)[2]);
-            Assert.Equal("17", Stored(2)[1]);
+            Assert.Equal("New, N.", Stored(2)[(int)Utils.FieldIDs.fAUTHOR]);
+            Assert.Equal("17", Stored(2)[(int)Utils.FieldIDs.fREFERENCE_TYPE]);
         }
 
         [Fact]
@@ -270,7 +270,7 @@ namespace EndNote.Tests
                 }, Answer(DialogResult.Yes));
             });
 
-            Assert.Equal("6", Stored(1)[1]);
+            Assert.Equal("6", Stored(1)[(int)Utils.FieldIDs.fREFERENCE_TYPE]);
         }
 
         [Fact]
