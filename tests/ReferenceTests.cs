@@ -85,6 +85,7 @@ namespace EndNote.Tests
                 Assert.Equal(new[] { "Author 01", "1951", "Title 1" }, Rows(list)[0]);
                 VScrollBar bar = Find<VScrollBar>(list, "vscSummary");
                 Assert.Equal(29, bar.Maximum);
+                Assert.True(list.ClientRectangle.Contains(Find<Panel>(list, "lvPanel").Bounds));
 
                 bar.Value = 10;
 
@@ -161,17 +162,25 @@ namespace EndNote.Tests
             InList(list =>
             {
                 list.lvSummary.Items[0].Selected = true;
-                InRecord(list, "doEditItem", record =>
-                {
-                    Assert.Equal("Smith, J., 2001 #1", Find<Label>(record, "lblSummaryRecHeader").Text);
-                    Assert.Equal("Journal Article", Find<ComboBox>(record, "cmbRefType").SelectedItem);
-                    ExpandingTextField author = Field(record, 2);
-                    Assert.True(author.Visible);
-                    Assert.Equal("Smith, J.\r\nSecond Author", author.Text);
-                    Assert.Contains(AllControls(author), c => c.Text == "Author");
-                    Assert.True(Field(record, 4).Top > Field(record, 2).Top);
-                    Click(record, "doCancel");
-                });
+                // The list keeps one record view: a second open lays out like the first.
+                for (int open = 0; open < 2; open++)
+                    InRecord(list, "doEditItem", record =>
+                    {
+                        Assert.Equal("Smith, J., 2001 #1", Find<Label>(record, "lblSummaryRecHeader").Text);
+                        Assert.Equal("Journal Article", Find<ComboBox>(record, "cmbRefType").SelectedItem);
+                        ExpandingTextField author = Field(record, 2);
+                        Assert.True(author.Visible);
+                        Assert.Equal("Smith, J.\r\nSecond Author", author.Text);
+                        Assert.Contains(AllControls(author), c => c.Text == "Author");
+                        Assert.True(Field(record, 4).Top > Field(record, 2).Top);
+
+                        // The tabs fit the window, and the fields' scroll bar reaches the last field.
+                        Panel fields = Find<Panel>(record, "pnlScroll");
+                        Assert.True(record.ClientRectangle.Contains(Find<TabControl>(record, "tabControl1").Bounds));
+                        Assert.True(fields.VerticalScroll.Visible);
+                        Assert.True(fields.DisplayRectangle.Bottom >= fields.Controls.OfType<ExpandingTextField>().Where(f => f.Visible).Max(f => f.Bottom));
+                        Click(record, "doCancel");
+                    });
             });
         }
 

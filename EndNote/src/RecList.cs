@@ -993,7 +993,7 @@ namespace EndNote
 			Size s;
 			try
 			{
-				s = this.Size;
+				s = this.ClientSize;
 			}
 			catch
 			{

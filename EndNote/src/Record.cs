@@ -476,6 +476,8 @@ namespace EndNote
 			// field edit is still needed to save.
 			m_lastReadRefTypeID = m_curRecRefTypeID;
 			pnlScroll.ResumeLayout();
+			// A second layout sizes the scroll range from where the first one put the fields.
+			pnlScroll.PerformLayout();
 			Cursor.Current = Cursors.Default;
 		}
 
@@ -533,6 +535,8 @@ namespace EndNote
 				lblSummaryRecHeader.Text = summaryStr;
 			}					
 			pnlScroll.ResumeLayout();
+			// A second layout sizes the scroll range from where the first one put the fields.
+			pnlScroll.PerformLayout();
 			Cursor.Current = Cursors.Default;
 		}
 
@@ -933,7 +937,7 @@ namespace EndNote
 		{
 			try
 			{
-				Size size = this.Size;
+				Size size = this.ClientSize;
 				if (inputPanel1.Enabled == true)
 				{
 					size.Height = size.Height - inputPanel1.Bounds.Height;
