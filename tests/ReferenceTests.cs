@@ -64,6 +64,13 @@ namespace EndNote.Tests
             return menu.MenuItems.Cast<MenuItem>().Where(m => m.Text != "-").ToDictionary(m => m.Text);
         }
 
+        static void AssertTheScrollRangeReachesTheLastField(Form record)
+        {
+            Panel fields = Find<Panel>(record, "pnlScroll");
+            Assert.True(fields.VerticalScroll.Visible);
+            Assert.True(fields.DisplayRectangle.Bottom >= fields.Controls.OfType<ExpandingTextField>().Where(f => f.Visible).Max(f => f.Bottom));
+        }
+
         static Dictionary<int, string> Stored(int deviceId)
         {
             SQLDB db = new SQLDB();
@@ -175,10 +182,8 @@ namespace EndNote.Tests
                         Assert.True(Field(record, 4).Top > Field(record, 2).Top);
 
                         // The tabs fit the window, and the fields' scroll bar reaches the last field.
-                        Panel fields = Find<Panel>(record, "pnlScroll");
                         Assert.True(record.ClientRectangle.Contains(Find<TabControl>(record, "tabControl1").Bounds));
-                        Assert.True(fields.VerticalScroll.Visible);
-                        Assert.True(fields.DisplayRectangle.Bottom >= fields.Controls.OfType<ExpandingTextField>().Where(f => f.Visible).Max(f => f.Bottom));
+                        AssertTheScrollRangeReachesTheLastField(record);
                         Click(record, "doCancel");
                     });
             });
@@ -251,6 +256,14 @@ namespace EndNote.Tests
                     record.Close();
                 }, Answer(DialogResult.OK, text => message = text), record =>
                 {
+                    // Scrolled to the bottom, a visit to the Notes tab leaves the fields reachable.
+                    Panel fields = Find<Panel>(record, "pnlScroll");
+                    fields.AutoScrollPosition = new System.Drawing.Point(0, fields.DisplayRectangle.Height);
+                    TabControl tabs = Find<TabControl>(record, "tabControl1");
+                    tabs.SelectedIndex = 1;
+                    Find<TextBox>(record, "fldNotes").Text = "Read twice";
+                    tabs.SelectedIndex = 0;
+                    AssertTheScrollRangeReachesTheLastField(record);
                     Field(record, 2).Text = "New, N.";
                     record.Close();
                 }, Answer(DialogResult.Yes));
@@ -272,9 +285,12 @@ namespace EndNote.Tests
                 list.lvSummary.Items[0].Selected = true;
                 InRecord(list, "doEditItem", record =>
                 {
+                    // From a type with fewer fields, so that Book adds some.
+                    Find<ComboBox>(record, "cmbRefType").SelectedItem = "Thesis";
                     Find<ComboBox>(record, "cmbRefType").SelectedItem = "Book";
                     Assert.Contains(AllControls(Field(record, 11)), c => c.Text == "City");
                     Assert.True(Field(record, 12).Visible);
+                    AssertTheScrollRangeReachesTheLastField(record);
                     record.Close();
                 }, Answer(DialogResult.Yes));
             });

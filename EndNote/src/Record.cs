@@ -404,6 +404,8 @@ namespace EndNote
 				int refTypeID = RefTypeTable.RefTypeIDFromName(choice);
 				m_curRecRefTypeID = RefTypeTable.XlatENToServices(refTypeID);
 				SetFieldsToRefType(refTypeID);
+				// A second layout sizes the scroll range from where the last shown or hidden field left the others.
+				pnlScroll.PerformLayout();
 			}
 		}
 
@@ -918,6 +920,11 @@ namespace EndNote
 				// Focusing fldNotes raises its GotFocus, which makes field 23 the current field
 				// for the edit menus.
 				fldNotes.Focus();
+			}
+			else
+			{
+				// Editing notes hides field 23 while Summary is away, so its scroll range is sized again.
+				pnlScroll.PerformLayout();
 			}
 		}
 
